@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+public class LevelCompletedTrigger : MonoBehaviour
+{
+    [HideInInspector] public UnityEvent OnLevelCompleted;
+
+    private void OnTriggerEnter2D(Collider2D other)
+    {
+        if (other.gameObject.CompareTag("Player"))
+        {
+            OnLevelCompleted?.Invoke();
+            // Effects are played here at the trigger's position before it is destroyed.
+            SingletonBehaviour<ParticlesController>.Instance.PlayParticle(ParticlesController.ParticleType.LevelComplete, transform.position);
+            SingletonBehaviour<SoundsController>.Instance.PlaySound(Sound.LevelComplete, true, 0.9f, 1.1f);
+            // Destroying the trigger makes completion fire only once.
+            Destroy(gameObject);
+        }
+    }
+}
