@@ -173,7 +173,7 @@ public class HintsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only null and empty strings count as unset; value types such as false or 0 count as set.
+    /// Null, empty strings and false count as unset; other value types such as 0 count as set.
     /// </summary>
     private bool IsValueSet(object value)
     {
@@ -185,6 +185,11 @@ public class HintsManager : MonoBehaviour
         if (value is string stringValue && string.IsNullOrEmpty(stringValue))
         {
             return false;
+        }
+
+        if (value is bool boolValue)
+        {
+            return boolValue;
         }
 
         return true;

@@ -56,6 +56,10 @@ public class Orchestrator : MonoBehaviour
     private void Start()
     {
         _levelCompletedTrigger.OnLevelCompleted.AddListener(CompleteLevel);
+        foreach (DeathTrigger deathTrigger in FindObjectsByType<DeathTrigger>(FindObjectsInactive.Include))
+        {
+            deathTrigger.OnDeath.AddListener(Die);
+        }
         _cinemachineCamera.enabled = false;
         _bindingsApplied = new bool[_allBindings.Length];
         _sceneController = SingletonBehaviour<SceneController>.Instance;
@@ -151,7 +155,8 @@ public class Orchestrator : MonoBehaviour
     }
     public void TryStart()
     {
-        StartGame();
+        if (_allSet) StartGame();
+        else _forceGameStartPopup.SetActive(true);
     }
     public void CancelGameStart()
     {
@@ -220,6 +225,8 @@ public class Orchestrator : MonoBehaviour
         }
 
         SingletonBehaviour<InputHandler>.Instance.ClearBindings();
+        _bindingsApplied = new bool[_allBindings.Length];
+        _allSet = false;
         // Saving after clearing means the stored choice for this level is also emptied.
         SaveCurrentBindings();
     }

@@ -33,6 +33,8 @@ public class SceneController : SingletonBehaviour<SceneController>
 
         PreviousSceneName = CurrentSceneName;
         CurrentSceneName = sceneName;
+        // Only RestartScene can ask for a level to start with its saved bindings.
+        NextLevelStartMode = LevelStartMode.ConfigureBindings;
 
         SceneManager.LoadScene(sceneName);
     }

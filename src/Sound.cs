@@ -1,0 +1,9 @@
+/// <summary>
+/// Sound effects played through SoundsController.
+/// </summary>
+public enum Sound
+{
+    BindingApply,
+    LevelComplete,
+    Lever
+}
