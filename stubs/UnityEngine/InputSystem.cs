@@ -36,7 +36,7 @@ namespace UnityEngine.InputSystem
     {
         internal readonly List<InputAction> actions = new List<InputAction>();
 
-        public InputActionMap(string name) { this.name = name; }
+        internal InputActionMap(string name) { this.name = name; }
 
         public string name { get; }
         public InputAction FindAction(string nameOrId) => actions.FirstOrDefault(a => a.name == nameOrId);
@@ -49,12 +49,12 @@ namespace UnityEngine.InputSystem
         internal string path = "";
         internal bool held;
 
-        public InputAction(string name) { this.name = name; }
+        internal InputAction(string name) { this.name = name; }
 
         public string name { get; }
-        public bool enabled { get; private set; }
-        public string overridePath { get; private set; }
-        public string effectivePath => overridePath ?? path;
+        internal bool enabled { get; private set; }
+        internal string overridePath { get; private set; }
+        internal string effectivePath => overridePath ?? path;
 
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
@@ -80,7 +80,7 @@ namespace UnityEngine.InputSystem
     {
         internal int pressedFrame = -1;
 
-        public bool isPressed { get; internal set; }
+        internal bool isPressed { get; set; }
         public bool wasPressedThisFrame => pressedFrame == Engine.frameCount;
     }
 

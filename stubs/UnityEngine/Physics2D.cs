@@ -68,7 +68,7 @@ namespace UnityEngine
         const float Tolerance = 1e-4f;
         const float ContactDistance = 0.01f;
 
-        public static Vector2 gravity = new Vector2(0f, -9.81f);
+        static readonly Vector2 Gravity = new Vector2(0f, -9.81f);
         internal static readonly List<(Collider2D a, Collider2D b)> contacts = new List<(Collider2D, Collider2D)>();
 
         public static Collider2D[] OverlapCollider(Collider2D collider, ContactFilter2D contactFilter, Allocator allocator) =>
@@ -87,7 +87,7 @@ namespace UnityEngine
 
             foreach (Rigidbody2D body in Engine.Live<Rigidbody2D>())
             {
-                body.linearVelocity += gravity * body.gravityScale * step;
+                body.linearVelocity += Gravity * body.gravityScale * step;
                 Collider2D own = body.GetComponent<Collider2D>();
                 Vector2 move = body.linearVelocity * step;
                 if (own != null && own.isActiveAndEnabled && !own.isTrigger)
