@@ -73,12 +73,19 @@ namespace UnityEngine
 
         public static Collider2D[] OverlapCollider(Collider2D collider, ContactFilter2D contactFilter, Allocator allocator) =>
             Engine.Live<Collider2D>().Where(c => c.gameObject != collider.gameObject && (contactFilter.useTriggers || !c.isTrigger)
-                && Gap(collider, c).x < -Tolerance && Gap(collider, c).y < -Tolerance).ToArray();
+                && Within(collider, c, -Tolerance)).ToArray();
 
         // How far apart two boxes are on each axis; negative where they overlap.
         static Vector2 Gap(Collider2D a, Collider2D b) => new Vector2(
             Mathf.Abs(a.Center.x - b.Center.x) - a.Extents.x - b.Extents.x,
             Mathf.Abs(a.Center.y - b.Center.y) - a.Extents.y - b.Extents.y);
+
+        // Whether the boxes come closer than reach on both axes; a negative reach asks for an overlap.
+        static bool Within(Collider2D a, Collider2D b, float reach)
+        {
+            Vector2 gap = Gap(a, b);
+            return gap.x < reach && gap.y < reach;
+        }
 
         internal static void Simulate(float step)
         {
@@ -109,9 +116,7 @@ namespace UnityEngine
                 {
                     Collider2D a = colliders[i], b = colliders[j];
                     if (a.gameObject == b.gameObject || a.GetComponent<Rigidbody2D>() == null && b.GetComponent<Rigidbody2D>() == null) continue;
-                    float reach = a.isTrigger || b.isTrigger ? -Tolerance : ContactDistance;
-                    Vector2 gap = Gap(a, b);
-                    if (gap.x < reach && gap.y < reach) now.Add((a, b));
+                    if (Within(a, b, a.isTrigger || b.isTrigger ? -Tolerance : ContactDistance)) now.Add((a, b));
                 }
             }
             foreach (var contact in contacts.Except(now).ToList()) End(contact);
