@@ -110,6 +110,14 @@ public class InputHandler : SingletonBehaviour<InputHandler>
     {
         base.Awake();
 
+        // A duplicate is being destroyed: it must not subscribe to, enable or disable the shared
+        // actions of the instance that is kept.
+        if (Instance != this)
+        {
+            enabled = false;
+            return;
+        }
+
         // Action and map names must match the asset; a missing one leaves null and RegisterActions
         // will throw.
         _moveLeftAction = _playerControls.FindActionMap(_player).FindAction(_moveLeft);

@@ -35,7 +35,9 @@ public class KeyButton : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
     }
     public void OnBeginDrag(PointerEventData eventData)
     {
-        _startPosition = _rectTransform.anchoredPosition;
+        // The target is the rest position unless a drag is under way, so a drag that starts while
+        // the button is still easing back returns to the rest position too.
+        _startPosition = _targetPosition;
         // Turned off while dragging so raycasts reach the drop target under the icon instead of
         // hitting the dragged icon itself.
         _targetImage.raycastTarget = false;
