@@ -31,8 +31,7 @@ public class MusicController : SingletonBehaviour<MusicController>
     {
         while (_tracks.Count > 0)
         {
-            int trackIndex = GetNextTrack();
-            _currentTrack = trackIndex;
+            _currentTrack = GetNextTrack();
 
             _audioSource.clip = _tracks[_currentTrack];
             _audioSource.volume = 0f;

@@ -134,12 +134,11 @@ public class Orchestrator : MonoBehaviour
         _forceGameStartPopup.SetActive(false);
 
         _cachedPlayer = Instantiate(_player, _playerSpawnPos, Quaternion.identity);
-        Transform targetTransform = _cachedPlayer.transform;
         
         _cinemachineCamera.enabled = true;
         // The player prefab must contain a child named "CameraTarget", otherwise the camera gets
         // no tracking target.
-        _cinemachineCamera.Target.TrackingTarget = targetTransform.Find("CameraTarget");
+        _cinemachineCamera.Target.TrackingTarget = _cachedPlayer.transform.Find("CameraTarget");
 
         // Added to the scene-serialized event on each start; the scene is reloaded after death or
         // completion, so listeners don't pile up across runs.
@@ -209,7 +208,7 @@ public class Orchestrator : MonoBehaviour
                 // 0.
                 yield return null;
                 composer.Damping = Vector3.one * Mathf.Lerp(0f, startDamping, timer);
-                _cinemachineCamera.Lens.OrthographicSize = Mathf.Lerp(1.5f, startZoom, timer);;
+                _cinemachineCamera.Lens.OrthographicSize = Mathf.Lerp(1.5f, startZoom, timer);
             }
 
             composer.Damping = Vector3.zero;
@@ -244,13 +243,12 @@ public class Orchestrator : MonoBehaviour
     {
         yield return new WaitForSeconds(1f);
         var level = int.Parse(_sceneController.CurrentSceneName.Replace("Level", ""));
-        var @string = $"Level{level + 1}";
         // Level 13 is the last level; after it, the saved current level wraps back to 1 and the
         // completion screen loads.
         if (level < 13)
         {
             PlayerPrefs.SetInt("CurrentLevel", level + 1);
-            _sceneController.LoadScene(@string);
+            _sceneController.LoadScene($"Level{level + 1}");
         }
         else
         {
