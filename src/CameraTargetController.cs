@@ -33,10 +33,10 @@ public class CameraTargetController : MonoBehaviour
         bool right = _player.localScale.x > 0;
 
         // Look further ahead while running (2.5 units) than while idle or slow (1.3 units).
-        float X = movingFast
+        float lookAhead = movingFast
             ? (right ? 2.5f : -2.5f)
             : (right ? 1.3f : -1.3f);
-        Vector3 target = _player.position + Vector3.right * X;
+        Vector3 target = _player.position + Vector3.right * lookAhead;
 
         // Speed grows with the gap: at a distance of 2 and a step of 0.02 s the target moves up to
         // 10 * 0.02 * 3 = 0.6 units, so large jumps close quickly and small ones ease in.
