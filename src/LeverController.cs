@@ -118,7 +118,7 @@ public class LeverController : MonoBehaviour
                 break;
 
             case TransformType.Rotate:
-                _targetRotations[i] = _startRotations[i] + new Vector3(0, 0, lever.Rotate * (IsOn ? 1f : 0f));
+                _targetRotations[i] = _startRotations[i] + new Vector3(0, 0, lever.Rotate * toggle);
                 break;
 
             case TransformType.Scale:
