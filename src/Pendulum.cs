@@ -34,12 +34,12 @@ public class Pendulum : MonoBehaviour
         }
     }
     /// <summary>
-    /// Ignores t and reads _timer directly. tanh scaled by tanh(curvature) maps -1..1 onto -1..1,
-    /// so larger _curvature gives a flatter middle with sharper turns at the ends.
+    /// tanh scaled by tanh(curvature) maps -1..1 onto -1..1, so larger _curvature gives a flatter
+    /// middle with sharper turns at the ends.
     /// </summary>
     private float PendulumFunc(float t)
     {
-        return Tanh(_timer * _curvature) / Tanh(_curvature);
+        return Tanh(t * _curvature) / Tanh(_curvature);
     }
     private float Tanh(float x)
     {
