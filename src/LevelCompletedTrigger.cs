@@ -11,8 +11,8 @@ public class LevelCompletedTrigger : MonoBehaviour
         {
             OnLevelCompleted?.Invoke();
             // Effects are played here at the trigger's position before it is destroyed.
-            SingletonBehaviour<ParticlesController>.Instance.PlayParticle(ParticlesController.ParticleType.LevelComplete, transform.position);
-            SingletonBehaviour<SoundsController>.Instance.PlaySound(Sound.LevelComplete, true, 0.9f, 1.1f);
+            ParticlesController.Instance.PlayParticle(ParticlesController.ParticleType.LevelComplete, transform.position);
+            SoundsController.Instance.PlaySound(Sound.LevelComplete, true, 0.9f, 1.1f);
             // Destroying the trigger makes completion fire only once.
             Destroy(gameObject);
         }

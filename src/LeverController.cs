@@ -31,7 +31,7 @@ public class LeverController : MonoBehaviour
         _highlight.SetActive(false);
         
         _animator = GetComponent<Animator>();
-        _inputHandler = SingletonBehaviour<InputHandler>.Instance;
+        _inputHandler = InputHandler.Instance;
 
         // The start and target arrays line up index for index with _attachedTransforms; entries
         // with a null target keep zero vectors and are skipped wherever they are read.
@@ -95,7 +95,7 @@ public class LeverController : MonoBehaviour
         _animationFinished = false; 
         _transformsFinished = false;
         
-        SingletonBehaviour<SoundsController>.Instance.PlaySound(Sound.Lever, true, 0.9f, 1.1f);
+        SoundsController.Instance.PlaySound(Sound.Lever, true, 0.9f, 1.1f);
 
         IsOn = !IsOn;
         SetTargets();

@@ -62,7 +62,7 @@ public class Orchestrator : MonoBehaviour
         }
         _cinemachineCamera.enabled = false;
         _bindingsApplied = new bool[_allBindings.Length];
-        _sceneController = SingletonBehaviour<SceneController>.Instance;
+        _sceneController = SceneController.Instance;
 
         LoadSavedBindings();
 
@@ -80,14 +80,14 @@ public class Orchestrator : MonoBehaviour
     {
         // Scene names must follow the "Level<number>" form, otherwise int.Parse throws.
         int level = int.Parse(_sceneController.CurrentSceneName.Replace("Level", ""));
-        if (!SingletonBehaviour<BindingSaveManager>.Instance.HasSavedBindings(level)) return;
+        if (!BindingSaveManager.Instance.HasSavedBindings(level)) return;
 
         // Only active key buttons are searched, so a saved path whose button is inactive is not
         // restored.
         var keyButtons = FindObjectsByType<KeyButton>(FindObjectsInactive.Exclude);
         foreach (var bindingSlot in _allBindings)
         {
-            var savedPath = SingletonBehaviour<BindingSaveManager>.Instance.LoadBinding(level, bindingSlot.Action);
+            var savedPath = BindingSaveManager.Instance.LoadBinding(level, bindingSlot.Action);
             if (!string.IsNullOrEmpty(savedPath))
             {
                 foreach (var kb in keyButtons)
@@ -149,7 +149,7 @@ public class Orchestrator : MonoBehaviour
         int level = int.Parse(_sceneController.CurrentSceneName.Replace("Level", ""));
         foreach (var bindingSlot in _allBindings)
         {
-            SingletonBehaviour<BindingSaveManager>.Instance.SaveBinding(level, bindingSlot.Action, bindingSlot.BindingPath);
+            BindingSaveManager.Instance.SaveBinding(level, bindingSlot.Action, bindingSlot.BindingPath);
         }
     }
     public void TryStart()
@@ -184,7 +184,7 @@ public class Orchestrator : MonoBehaviour
         
         yield return new WaitForSeconds(_deathDuration);
         // A death always goes back to key selection rather than reusing the saved bindings.
-        SingletonBehaviour<SceneController>.Instance.RestartScene(LevelStartMode.ConfigureBindings);
+        SceneController.Instance.RestartScene(LevelStartMode.ConfigureBindings);
     }
     private void SetDeathCameraTarget(Transform target)
     {
@@ -223,7 +223,7 @@ public class Orchestrator : MonoBehaviour
             bindingSlot.ClearBinding();
         }
 
-        SingletonBehaviour<InputHandler>.Instance.ClearBindings();
+        InputHandler.Instance.ClearBindings();
         _bindingsApplied = new bool[_allBindings.Length];
         _allSet = false;
         // Saving after clearing means the stored choice for this level is also emptied.
@@ -231,7 +231,7 @@ public class Orchestrator : MonoBehaviour
     }
     private void CompleteLevel()
     {
-        int level = int.Parse(SingletonBehaviour<SceneController>.Instance.CurrentSceneName.Replace("Level", ""));
+        int level = int.Parse(SceneController.Instance.CurrentSceneName.Replace("Level", ""));
         // Progress is stored per level under "CompletedLevel_<n>".
         PlayerPrefs.SetInt("CompletedLevel_" + level, 1);
         PlayerPrefs.Save();

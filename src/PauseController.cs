@@ -10,8 +10,8 @@ public class PauseController : MonoBehaviour
 
     private void Start()
     {
-        _inputHandler = SingletonBehaviour<InputHandler>.Instance;
-        _sceneController = SingletonBehaviour<SceneController>.Instance;
+        _inputHandler = InputHandler.Instance;
+        _sceneController = SceneController.Instance;
             
         _pausePanel.SetActive(false);
         // Resets the time scale in case a previous scene was left while paused.

@@ -29,7 +29,7 @@ public class PlayerMovementController : MonoBehaviour
     }
     private void Start()
     {
-        _inputHandler = SingletonBehaviour<InputHandler>.Instance;
+        _inputHandler = InputHandler.Instance;
 
         _inputHandler.JumpTriggered += Jump;
         _inputHandler.JumpCanceled += CutJump;
@@ -62,7 +62,7 @@ public class PlayerMovementController : MonoBehaviour
         if (!_canMove || _grounds.Count == 0) return;
 
         _rigidbody.linearVelocity = new Vector2(_rigidbody.linearVelocity.x, _jumpForce);
-        SingletonBehaviour<ParticlesController>.Instance.PlayParticle(ParticlesController.ParticleType.Jump, transform.position + _feetOffset);
+        ParticlesController.Instance.PlayParticle(ParticlesController.ParticleType.Jump, transform.position + _feetOffset);
     }
     private void CutJump()
     {
@@ -81,7 +81,7 @@ public class PlayerMovementController : MonoBehaviour
         _rigidbody.linearVelocity = Vector2.zero;
         _rigidbody.gravityScale = 0f;
 
-        SingletonBehaviour<ParticlesController>.Instance.PlayParticle(ParticlesController.ParticleType.Death, transform.position);
+        ParticlesController.Instance.PlayParticle(ParticlesController.ParticleType.Death, transform.position);
         return transform;
     }
     public void LevelCompleted()
