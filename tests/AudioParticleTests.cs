@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 16 to 18: music, sounds and particles.</summary>
+/// <summary>Music, sounds and particles.</summary>
 public class AudioParticleTests : HostTest
 {
     [Fact]

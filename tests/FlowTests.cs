@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1 to 7 and 9: intro, editor commands, scene flow, key choice, start, clear, saved keys, pause.</summary>
+/// <summary>Intro, editor commands, scene flow, key choice, start, clear, saved keys, pause.</summary>
 public class FlowTests : HostTest
 {
     [Fact]

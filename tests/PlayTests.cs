@@ -2,7 +2,7 @@ using Unity.Cinemachine;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 8 and 10 to 15: playing with the chosen keys, death, completion, hints, lever, platforms, camera.</summary>
+/// <summary>Playing with the chosen keys, death, completion, hints, lever, platforms, camera.</summary>
 public class PlayTests : HostTest
 {
     [Fact]
